@@ -26,7 +26,7 @@ namespace OrganizerReg
     {
         static int Main(string[] args)
         {
-            string indirPath = Path.Combine((Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)), @"TELDANEX\ScanSnap Home Converter\"); // configuration file
+            string indirPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"TELDANEX\ScanSnap Home Converter\"); // configuration file
             string outfile = Path.Combine(indirPath, "DataBase.xml"); // Connect this file to the file name.
             DataBasePath indata = new DataBasePath();
             indata.Organizer = GetValue(@"Software\TELDANEX\ScanSnap Organizer\V1.0L10", @"RootFolder");
